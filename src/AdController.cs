@@ -105,13 +105,25 @@ public class AdController : MonoBehaviour {
         m_playedReward = false;
     }
 
+    /// <summary>
+    /// Shows or hides the banner when the wanted visibility changes.
+    /// </summary>
     public void SetShowAd(bool isVisible) {
+        if (_isVisible != isVisible) {
+            _isVisible = isVisible;
+            if (isVisible) {
+                AdMediationSystem.Show(AdType.Banner);
+            } else {
+                AdMediationSystem.Hide(AdType.Banner);
+            }
+        }
     }
 
     public void SetShowAd_old(bool isVisible) {
     }
 
     public void ShowAdFullscreen() {
+        AdMediationSystem.Show(AdType.Interstitial);
     }
 
     public void ShowAdFullscreen_old() {

@@ -234,9 +234,9 @@ public class LevelSystem : MonoBehaviour
                         levelCountFound = fullLevelCount[bundleIndex];
                     }
 
-                    // Builds candidate names padded to two digits. With a count of 3 in pack "2"
-                    // this gives "2_level_00", "2_level_01" and "2_level_02".
-                    for( int iter = 0; iter < levelCountFound; ++iter )
+                    // Builds candidate names numbered from 1 and padded to two digits. With a count
+                    // of 3 in pack "2" this gives "2_level_01", "2_level_02" and "2_level_03".
+                    for( int iter = 1; iter <= levelCountFound; ++iter )
                     {
                         string levelIndex = iter.ToString();
                         if( iter < 10 )
@@ -261,11 +261,9 @@ public class LevelSystem : MonoBehaviour
 						
                         foreach (string level in levelList)
                         {
-                            // Takes the text left of the first underscore and parses it as the
-                            // level number, so it works only when that prefix is a whole number;
-                            // otherwise Convert.ToInt32 throws. With the names built above the
-                            // prefix is the pack name, so each pack name must itself be numeric.
-                            string levelStrNumber = GKitUtils.getLeftToChar(level, "_");
+                            // Takes the text right of the last underscore, the number that the
+                            // names above end with, as the level number.
+                            string levelStrNumber = level.Substring(level.LastIndexOf('_') + 1);
                             int number = System.Convert.ToInt32(levelStrNumber);
                             if (levelIndex == number)
                             {

@@ -144,7 +144,7 @@ public class MainMenuInputListener : MonoBehaviour
 			// hidden under a fading screen.
 			if (m_state != State.CREDITS_INFO_TO_MAIN_MENU &&
 			    m_state != State.SCREEN_LOGO &&
-			    m_levelSystem.getState () == LevelSystem.State.MAIN_MENU
+			    m_levelSystem.getState () == LevelSystem.State.INACTION
 			   )
 			{
 				// On desktop and mobile the position and flags come from this frame's input; on

@@ -1,0 +1,6 @@
+public interface IAchievement
+{
+    string getName();
+
+    void setEarned(bool earned, bool isReport);
+}
