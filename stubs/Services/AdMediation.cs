@@ -70,7 +70,11 @@ namespace Velralix.AdMediation
         public static void Show(AdType adType)
         {
             AdMediator mediator = s_instance.GetMediator(adType);
-            if (!mediator.IsReadyToShow || mediator.m_isShowing) return;
+            if (!mediator.IsReadyToShow || mediator.m_isShowing)
+            {
+                Console.WriteLine("ads: show " + adType + ": none ready");
+                return;
+            }
             Console.WriteLine("ads: show " + adType);
             mediator.m_isShowing = true;
             Raise(adType, AdNetworkAdapter.AdEvent.Show);
@@ -89,8 +93,8 @@ namespace Velralix.AdMediation
         public static void Hide(AdType adType)
         {
             AdMediator mediator = s_instance.GetMediator(adType);
-            if (!mediator.m_isShowing) return;
             Console.WriteLine("ads: hide " + adType);
+            if (!mediator.m_isShowing) return;
             mediator.m_isShowing = false;
             Raise(adType, AdNetworkAdapter.AdEvent.Hide);
         }
