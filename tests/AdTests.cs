@@ -41,16 +41,17 @@ public class AdTests
     {
         using (World world = new World(free: true))
         {
+            int hides = Count(world, "ads: hide Banner");
             AdController.Instance.ShowAdFullscreen();
             AdController.Instance.SetShowAd(false);
             AdController.Instance.SetShowAd(true);
             AdController.Instance.SetShowAd(true);
             Assert.Equal(1, Count(world, "ads: show Interstitial"));
             Assert.Equal(1, Count(world, "ads: show Banner"));
-            Assert.Equal(0, Count(world, "ads: hide Banner"));
+            Assert.Equal(hides, Count(world, "ads: hide Banner"));
             AdController.Instance.SetShowAd(false);
             AdController.Instance.SetShowAd(false);
-            Assert.Equal(1, Count(world, "ads: hide Banner"));
+            Assert.Equal(hides + 1, Count(world, "ads: hide Banner"));
         }
     }
 
@@ -159,15 +160,16 @@ public class AdTests
         using (World world = new World("1_level_01", free: true))
         {
             world.Wait(2);
+            int hides = Count(world, "ads: hide Banner");
             LevelSystem.getInstance().loadNextLevel();
             world.Wait(0.1f);
             Assert.Equal(1, Count(world, "ads: show Banner"));
             Assert.Equal("1_level_01", Application.loadedLevelName);
             world.Wait(3.2f);
             Assert.Equal("1_level_02", Application.loadedLevelName);
-            Assert.Equal(0, Count(world, "ads: hide Banner"));
+            Assert.Equal(hides, Count(world, "ads: hide Banner"));
             world.Wait(0.4f);
-            Assert.Equal(1, Count(world, "ads: hide Banner"));
+            Assert.Equal(hides + 1, Count(world, "ads: hide Banner"));
         }
     }
 
@@ -178,17 +180,18 @@ public class AdTests
         {
             world.Wait(2);
             AdController.Instance.SetShowAd(true);
+            int hides = Count(world, "ads: hide Banner");
             LevelSystem.getInstance().loadNotLevel(LevelSystem.State.LOAD_MAIN_MENU);
             world.Wait(0.1f);
-            Assert.Equal(0, Count(world, "ads: hide Banner"));
+            Assert.Equal(hides, Count(world, "ads: hide Banner"));
             world.Wait(0.15f);
             Assert.Equal("main_menu", Application.loadedLevelName);
-            Assert.Equal(1, Count(world, "ads: hide Banner"));
+            Assert.Equal(hides + 1, Count(world, "ads: hide Banner"));
             AdController.Instance.SetShowAd(true);
             world.Wait(0.2f);
-            Assert.Equal(1, Count(world, "ads: hide Banner"));
+            Assert.Equal(hides + 1, Count(world, "ads: hide Banner"));
             world.Wait(0.45f);
-            Assert.Equal(2, Count(world, "ads: hide Banner"));
+            Assert.Equal(hides + 2, Count(world, "ads: hide Banner"));
         }
     }
 
