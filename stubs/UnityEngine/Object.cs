@@ -28,11 +28,7 @@ namespace UnityEngine
             go.m_kept = true;
         }
 
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject go) Engine.DestroyTree(go);
-            else if (obj) { ((Component)obj).gameObject.m_components.Remove((Component)obj); obj.m_destroyed = true; }
-        }
+        public static void Destroy(GameObject obj) { Engine.DestroyTree(obj); }
 
         public static Object FindObjectOfType(Type type)
         {
