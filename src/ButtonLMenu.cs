@@ -47,9 +47,9 @@ public class ButtonLMenu : MonoBehaviour
         {
             MenuButton menuButton = m_activeButtons[i];
             menuButton.update(dt);
-            // A button that has finished sliding out is dropped only while the current button is
-            // not held down. m_currentButton must already be set here.
-            if(menuButton.m_state == MenuButton.State.HIDE && m_currentButton.m_button.getState() != BL_Button.State.DOWN)
+            // A button that has finished sliding out is dropped unless a current button is held
+            // down.
+            if(menuButton.m_state == MenuButton.State.HIDE && (m_currentButton == null || m_currentButton.m_button.getState() != BL_Button.State.DOWN))
             {
                 menuButton.hide();
                 // The rest of the stack closes the gap before the button leaves the list, so the
@@ -86,12 +86,12 @@ public class ButtonLMenu : MonoBehaviour
         {
             goButton = transform.GetChild(i).gameObject;
             button = goButton.GetComponent<BL_Button>(); 
-            // If no child matches, button ends up as the last child's BL_Button, which may be of
-            // another type.
+            // If no child matches, button ends up null and nothing is added.
             if(button && button.m_type == type)
             {
                 break;
             }
+            button = null;
         }
 
         if(button)
@@ -296,7 +296,7 @@ public class ButtonLMenu : MonoBehaviour
 
                 float speed = 8.0f;
                 // The current button moves slightly faster than the others.
-                if(m_currentButton.m_button == menuButton.m_button)
+                if(m_currentButton != null && m_currentButton.m_button == menuButton.m_button)
                 {
                     speed = 9.0f;
                 }
@@ -310,9 +310,14 @@ public class ButtonLMenu : MonoBehaviour
     //-----------------------------------------
     public void calculatePositionDownButtons()
     {        
-        // Shifts the whole stack down half an offset to make room for a button added on top.
+        // Shifts the stack down half an offset to make room for a button added on top. Buttons
+        // that are sliding out or out of the menu are left to Update.
         foreach(MenuButton menuButton in m_activeButtons)
         {            
+            if(menuButton.m_state == MenuButton.State.HIDE || menuButton.m_state == MenuButton.State.REMOVE_HIDE)
+            {
+                continue;
+            }
             menuButton.m_srcPosition.y -= m_buttonOffset * 0.5f;
             Vector3 removePosition = menuButton.m_button.transform.localPosition;
             removePosition.y = removePosition.y - m_buttonOffset * 0.5f;

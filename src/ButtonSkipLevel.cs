@@ -15,7 +15,7 @@ public class ButtonSkipLevel : MonoBehaviour
 	public Color m_backgroundDisableColor;
 
 	private AdMediator m_adMediator;
-	private float m_checkPeriodTime;
+	private float m_checkPeriodTime = 1.0f;
 	private bool m_enabledButton;
 	private bool m_isCheking = false;
 	private float m_waitCheckTime = 0.0f;
@@ -132,7 +132,10 @@ public class ButtonSkipLevel : MonoBehaviour
 	public void StartCheck()
 	{
 		EnabledButton = false;
-		StartCoroutine("CheckAvaliablityIncentivized");
+		if (!m_isCheking)
+		{
+			StartCoroutine("CheckAvaliablityIncentivized");
+		}
 	}
 
 	public void OnRewardedVideoLoaded() 

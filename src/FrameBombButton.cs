@@ -29,7 +29,7 @@ public class FrameBombButton : MonoBehaviour
 		m_alphaController = GetComponent<AlphaController>();
 		m_alphaController.setState(AlphaController.State.INVISIBLE, true);
 		m_state = State.HIDDEN;
-		// Points at itself until setButton runs, so Update has a transform to follow.
+		// Points at itself until setButton runs; Update follows only a button.
 		m_parent = gameObject;
 	}
 
@@ -40,6 +40,7 @@ public class FrameBombButton : MonoBehaviour
 
 	void Update () 
 	{
+		if (m_parent == gameObject) return;
 		transform.localPosition = m_parent.transform.localPosition + m_relPosition;
 		// m_defLocalScale is added to the followed button's scale, not multiplied.
 		transform.localScale = m_parent.transform.localScale + m_defLocalScale;

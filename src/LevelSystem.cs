@@ -601,8 +601,8 @@ public class LevelSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the current position forward as a side effect. At the end of the last pack it returns
-    /// the finish scene for the version in use.
+    /// Moves the current position forward as a side effect. At the end of the last pack, or of the
+    /// pack before an empty one, it returns the finish scene for the version in use.
     /// </summary>
     public string nextLevel()
     {
@@ -612,7 +612,7 @@ public class LevelSystem : MonoBehaviour
         {
             int indexBundle = m_currentBundleInfo.m_index + 1;
 
-            if (indexBundle < m_bundleLevels.Count)
+            if (indexBundle < m_bundleLevels.Count && m_bundleLevels[indexBundle].m_levels.Count > 0)
             {
                 m_currentLevelIndex = 0;
                 m_currentBundleInfo = m_bundleLevels[indexBundle];
@@ -643,7 +643,7 @@ public class LevelSystem : MonoBehaviour
     }
     /// <summary>
     /// Looks ahead without moving the position. It returns null after the last level of the last
-    /// pack.
+    /// pack, or of the pack before an empty one.
     /// </summary>
     public LevelInfo getNextLevelInfo()
     {
@@ -655,7 +655,7 @@ public class LevelSystem : MonoBehaviour
         {
             int indexBundle = m_currentBundleInfo.m_index + 1;
 
-            if (indexBundle < m_bundleLevels.Count)
+            if (indexBundle < m_bundleLevels.Count && m_bundleLevels[indexBundle].m_levels.Count > 0)
             {
                 resultInfo = m_bundleLevels[indexBundle].m_levels[0];
             }
@@ -793,7 +793,16 @@ public class LevelSystem : MonoBehaviour
 
     public LevelInfo getLevelInfo(string name)
     {
-        return m_currentBundleInfo.m_levels[m_currentLevelIndex];
+        foreach (BundleInfo bundle in m_bundleLevels)
+        {
+            foreach (LevelInfo level in bundle.m_levels)
+            {
+                if (level.m_name == name)
+                    return level;
+            }
+        }
+
+        return null;
     }
 
     /// <summary>

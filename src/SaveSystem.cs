@@ -55,6 +55,7 @@ public class SaveSystem : MonoBehaviour
         else
         {
             Debug.Log("Error! Create duplicate singleton");
+            Destroy(gameObject);
         }
     }
 
@@ -291,7 +292,7 @@ public class SaveSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// PlayerPrefs.Save is not called here. Writing to disk is left to Unity's own flush on quit.
+    /// Writes to disk too, as a paused app may be killed without a quit.
     /// </summary>
     public void save()
     {
@@ -300,5 +301,6 @@ public class SaveSystem : MonoBehaviour
         saveSound();
 
         PlayerPrefs.SetInt("numBriefingComplete", m_numBriefingComplete);
+        PlayerPrefs.Save();
     }
 }

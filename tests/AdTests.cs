@@ -315,6 +315,39 @@ public class AdTests
     }
 
     [Fact]
+    public void ShowingAButtonLetsOneThatIsSlidingOutLeave()
+    {
+        using (World world = new World("1_level_01"))
+        {
+            world.Wait(2);
+            Menu.hideButton(ButtonType.BOMB_1);
+            world.Wait(2);
+            Menu.hideButton(ButtonType.BOMB_2);
+            world.Wait(0.1f);
+            Menu.showButton(ButtonType.BOMB_1);
+            world.Wait(2);
+            Assert.False(Go("but_bomb_2").activeSelf);
+            Assert.True(Go("but_bomb_1").activeSelf);
+        }
+    }
+
+    [Fact]
+    public void AMenuWithNoCurrentButtonHidesOne()
+    {
+        using (World world = new World("1_level_01"))
+        {
+            world.Wait(2);
+            ButtonLMenu menu = Go("menu_bomb").AddComponent<ButtonLMenu>();
+            menu.init(1);
+            menu.initButton(ButtonType.BOMB_2, false);
+            menu.hideButton(ButtonType.BOMB_2);
+            world.Wait(2);
+            Assert.False(Go("but_bomb_2").activeSelf);
+            Assert.Empty(menu.m_activeButtons);
+        }
+    }
+
+    [Fact]
     public void EmptyBombMenuTakesAShownButtonAsCurrentInTheMiddle()
     {
         using (World world = new World("1_level_01"))

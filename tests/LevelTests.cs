@@ -267,6 +267,7 @@ public class LevelTests : IDisposable
             Assert.Equal("100;2;1;0", Saved("1_level_03"));
             Assert.Equal("300;3;1;0", Saved("2_level_01"));
             Assert.Equal("300;3;1;0", Info("2_level_01"));
+            Assert.Equal("2_level_01", LS.getLevelInfo("2_level_01").m_name);
             Assert.True(LS.getBundle("2").m_isOpened);
             Assert.False(LS.levelComplete(50, 3));
             Assert.Equal("100;3;1;0", Saved("1_level_03"));
@@ -289,6 +290,20 @@ public class LevelTests : IDisposable
             world.Wait(2);
             Assert.True(LS.levelComplete(10, 1));
             Assert.Equal("+1 1_01#1:1 1_02#2:1 1_03#3:0 -2 2_01#4:0 2_02#5:0 2_03#6:1", Levels());
+        }
+    }
+
+    [Fact]
+    public void APackBeforeAnEmptyOneEndsTheGame()
+    {
+        using (World world = new World("1_level_01"))
+        {
+            world.Wait(2);
+            LS.loadLevel("2", 2);
+            world.Wait(2);
+            LS.m_bundleLevels.Add(new LevelSystem.BundleInfo { m_name = "3", m_index = 2, m_levels = new List<LevelSystem.LevelInfo>() });
+            LS.levelComplete(10, 1);
+            Assert.Equal("game_complete", LS.nextLevel());
         }
     }
 
@@ -330,6 +345,8 @@ public class LevelTests : IDisposable
             SaveSystem.getInstance().setNumBriefing(3);
             SaveSystem.getInstance().saveAchievementEarned("levels_in_row");
             AchievementData.getInstance().setData(0, 4);
+            // The kept objects' scene loaded again brings a second SaveSystem.
+            new GameObject("SaveSystem").AddComponent<SaveSystem>();
             if (quit) Engine.Quit(); else Engine.Pause(true);
             Assert.Equal(0, PlayerPrefs.GetInt("achievement_data_0", -1));
             Assert.Equal(0.25f, PlayerPrefs.GetFloat("music_volume"));

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         // Creates the objects of the named scene, as Unity does when it loads the scene asset.
         public static Action<string> sceneBuilder;
-        // Where PlayerPrefs are read at the start and written on pause and quit; none keeps them in memory.
+        // Where PlayerPrefs are read at the start and written on quit and PlayerPrefs.Save; none keeps them in memory.
         public static string playerPrefsFile;
         public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
 
@@ -93,7 +93,6 @@ namespace UnityEngine
         {
             Send("OnApplicationFocus", !paused);
             Send("OnApplicationPause", paused);
-            if (paused) PlayerPrefs.Save();
         }
 
         public static void Quit()
