@@ -41,9 +41,9 @@ public class AdController : MonoBehaviour {
     // Properties ----------------------------------------------------------------------------------
     public static AdController Instance {
         get {
-            // Casting to UnityEngine.Object uses Unity's equality, so a destroyed controller
-            // counts as null and triggers a fresh scene lookup, which returns null if none exists.
-            if ((UnityEngine.Object)_instance == (UnityEngine.Object)null) {
+            // Unity's equality counts a destroyed controller as null, which triggers a fresh scene
+            // lookup; that returns null if none exists.
+            if (_instance == null) {
                 _instance = (AdController)FindObjectOfType(typeof(AdController));
             }
             return _instance;
